@@ -1,0 +1,4 @@
+namespace Net.Cysavo.SpaManager.Mobile.Shared.Events
+{
+  public delegate void ServiceErrorEventHandler(object sender, ServiceErrorEventArgs args);
+}

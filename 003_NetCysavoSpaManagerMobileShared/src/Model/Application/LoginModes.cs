@@ -1,0 +1,8 @@
+namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Application
+{
+  public enum LoginModes
+  {
+    None,
+    Pin
+  }
+}

@@ -1,0 +1,35 @@
+using System;
+using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Resources;
+
+namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule
+{
+  public class Rota : BaseItem
+  {
+    public Employee Employee { get; set; }
+
+    public DateTime Date { get; set; }
+    public DateTime StartTime { get; set; }
+    public DateTime EndTime { get; set; }
+
+    public DateTime ScheduledStart
+    {
+      get
+      {
+        var result = Date;
+        return result.Add( StartTime.TimeOfDay );
+      }
+    }
+
+    public DateTime ScheduledEnd
+    {
+      get
+      {
+        var result = Date;
+        return result.Add( EndTime.TimeOfDay );
+      }
+    }
+
+    public DateTime? LunchBreakStart { get; set; }
+    public DateTime? LunchBreakEnd { get; set; }
+  }
+}

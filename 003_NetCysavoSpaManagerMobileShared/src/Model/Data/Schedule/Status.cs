@@ -1,0 +1,6 @@
+namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule
+{
+  public class Status : BaseItem
+  {
+  }
+}
