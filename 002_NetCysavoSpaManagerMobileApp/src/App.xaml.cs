@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using Net.Cysavo.SpaManager.Mobile.App.Services;
 
 namespace Net.Cysavo.SpaManager.Mobile.App {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application {
         public App() {
             // Registered before InitializeComponent so Syncfusion controls created by the markup

@@ -1,7 +1,5 @@
 using System;
 using Net.Cysavo.SpaManager.Mobile.App.ViewModel;
-using Net.Cysavo.SpaManager.Mobile.App.Misc;
-using Net.Cysavo.SpaManager.Service.Business.Proxies;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

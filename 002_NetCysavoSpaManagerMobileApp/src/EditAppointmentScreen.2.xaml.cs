@@ -1,7 +1,5 @@
 using Net.Cysavo.SpaManager.Mobile.App.Controls;
 using Net.Cysavo.SpaManager.Mobile.App.Converters;
-using Net.Cysavo.SpaManager.Mobile.App.Models;
-using Net.Cysavo.SpaManager.Mobile.App.ViewModels;
 using Syncfusion.SfAutoComplete.XForms;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
@@ -80,7 +78,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App {
 
             AdditionalTreatmentsStack = new ControlStack();
             AdditionalTreatmentsStack.SetBinding(ControlStack.ItemsSourceProperty, new Binding("Appointment.AdditionalTreatments"));
-            AdditionalTreatmentsStack.SetValue(ControlStack.ItemTemplateProperty, new DataTemplate(CreateAdditionalTreatmentView));
+            AdditionalTreatmentsStack.SetValue(ControlStack.ItemTemplateProperty, CreateAdditionalTreatmentTemplate());
             mainStack.Children.Add(AdditionalTreatmentsStack);
 
             var addTreatmentLabel = new Label {
@@ -187,7 +185,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App {
 
             EmployeeStack = new ControlStack();
             EmployeeStack.SetBinding(ControlStack.ItemsSourceProperty, new Binding("SelectedEmployees"));
-            EmployeeStack.SetValue(ControlStack.ItemTemplateProperty, new DataTemplate(CreateEmployeeView));
+            EmployeeStack.SetValue(ControlStack.ItemTemplateProperty, new DataTemplate(CreateEmployeeItemView));
             mainStack.Children.Add(EmployeeStack);
 
             var addEmployeeLabel = new Label {

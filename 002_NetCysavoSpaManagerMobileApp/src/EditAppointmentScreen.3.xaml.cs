@@ -1,22 +1,14 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Net.Cysavo.SpaManager.Mobile.App.Model;
 using Net.Cysavo.SpaManager.Mobile.App.ViewModel;
 
 using Syncfusion.SfAutoComplete.XForms;
 
 namespace Net.Cysavo.SpaManager.Mobile.App
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditAppointmentScreen : SpaPage
     {
-
-        public EditAppointmentScreen()
-        {
-            InitializeComponent();
-            
-        }
 
         private DataTemplate CreateAdditionalTreatmentTemplate()
         {

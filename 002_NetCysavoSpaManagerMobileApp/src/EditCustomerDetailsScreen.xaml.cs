@@ -1,8 +1,6 @@
 using System;
 using Net.Cysavo.SpaManager.Mobile.App.ViewModel;
 using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Contacts;
-using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Core;
-using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Staffing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

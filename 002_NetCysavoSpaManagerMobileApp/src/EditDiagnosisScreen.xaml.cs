@@ -1,12 +1,10 @@
 using Net.Cysavo.SpaManager.Mobile.App.Controls;
-using Net.Cysavo.SpaManager.Mobile.App.Properties;
 using Net.Cysavo.SpaManager.Mobile.App.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Net.Cysavo.SpaManager.Mobile.App
 {
-    [XamlFilePath("EditDiagnosisScreen.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditDiagnosisScreen : SpaPage
     {

@@ -7,9 +7,12 @@ using Net.Cysavo.SpaManager.Mobile.App.Converters;
 
 namespace Net.Cysavo.SpaManager.Mobile.App
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ScheduleScreen : SpaPage
 	{
+		private Page Page;
+		private DatePicker DatePicker;
+		private SfSchedule Schedule;
+
 		private object LookupResource(string key)
 		{
 			if (Resources != null && Resources.TryGetValue(key, out var value))

@@ -53,6 +53,13 @@ namespace Net.Cysavo.SpaManager.Mobile.App
             FixToolbar();
         }
 
+        protected override bool OnBackButtonPressed()
+        {
+            if (OnBackButton == null || !OnBackButton.CanExecute(null)) return base.OnBackButtonPressed();
+            OnBackButton.Execute(null);
+            return true;
+        }
+
         protected override void OnSizeAllocated(double width, double height)
         {
             IsToolbarVisible = Device.Idiom != TargetIdiom.Tablet || width < height;

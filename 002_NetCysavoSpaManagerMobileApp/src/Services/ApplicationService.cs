@@ -381,7 +381,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Services
             var viewModel = (HomeViewModel)pageContent.BindingContext;
             viewModel.Mode = mode;
             viewModel.Date = date;
-            ToggleHomeScreen(HomeScreenTypeTabbed);
+            ToggleHomeScreen(HomeScreenTypeTabbed, date);
         }
 
         public static bool DataHasChanged

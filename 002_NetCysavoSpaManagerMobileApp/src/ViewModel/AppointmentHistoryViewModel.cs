@@ -4,6 +4,7 @@ using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
 {

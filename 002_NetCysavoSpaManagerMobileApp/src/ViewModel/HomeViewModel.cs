@@ -5,13 +5,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Net.Cysavo.SpaManager.Mobile.App.Resources;
-using Net.Cysavo.SpaManager.Mobile.App.Screens;
 using Net.Cysavo.SpaManager.Mobile.App.Services;
 using Net.Cysavo.SpaManager.Mobile.App.ViewModel.Data;
 using Net.Cysavo.SpaManager.Mobile.App.ViewModel.Util;
 using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Resources;
 using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule;
-using Net.Cysavo.SpaManager.Mobile.Shared.Model.Services.Repository;
 using Xamarin.Forms;
 using Task = System.Threading.Tasks.Task;
 using ScheduleTask = Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule.Task;
@@ -209,7 +207,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                     await ExtendCarousel();
                     return;
                 case "CurrentSubsidiary":
-                    Device.BeginInvokeOnMainThread(async () => { await LoadData(true); });
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => { await LoadData(true); });
                     return;
                 case nameof(SelectedEmployee):
                     ApplyFilter();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using Net.Cysavo.SpaManager.Mobile.App.Services;
 using Net.Cysavo.SpaManager.Mobile.App.ViewModel.Data;

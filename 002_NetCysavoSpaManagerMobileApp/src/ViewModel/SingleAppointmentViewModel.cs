@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using System.Diagnostics;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Net.Cysavo.SpaManager.Mobile.Shared.Repository;
 using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule;
 using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Contacts;

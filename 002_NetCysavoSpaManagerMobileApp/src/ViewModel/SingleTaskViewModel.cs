@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule;
-using Net.Cysavo.SpaManager.Mobile.Shared.Repository.Error;
 using Xamarin.Forms;
 using Net.Cysavo.SpaManager.Mobile.App.Resources;
 using Net.Cysavo.SpaManager.Mobile.App.Services;
@@ -40,6 +39,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
         public ICommand ToggleIsDoneCommand { get; private set; }
         public ICommand RefreshCommand { get; private set; }
         public ICommand SearchCustomerCommand { get; private set; }
+        public ICommand AddCustomerCommand { get; private set; }
         public ICommand RemoveEmployeeCommand { get; private set; }
         public ICommand SearchEmployeeCommand { get; private set; }
         public ICommand BackButtonCommand { get; private set; }
@@ -80,6 +80,9 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
 
             SearchCustomerCommand =
                 new Command(SearchCustomer);
+
+            AddCustomerCommand =
+                new Command(() => ApplicationService.AddPage(new EditCustomerDetailsScreen(ReturnCustomer)));
 
             RemoveEmployeeCommand =
                 new Command(RemoveEmployee);
@@ -189,7 +192,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                     Messages.ConfirmTaskDelete)) return;
 
             var repository = ApplicationService.Repository;
-            bool result = await repository.DeleteAppointment(Task.Id);
+            bool result = await repository.DeleteTask(Task.Id);
             ApplicationService.DataHasChanged = true;
             ApplicationService.CloseCurrentPage();
         }

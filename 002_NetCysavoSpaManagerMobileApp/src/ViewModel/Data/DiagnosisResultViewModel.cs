@@ -21,7 +21,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel.Data
                 InvokePropertyChanged(nameof(Description));
                 InvokePropertyChanged(nameof(IsSet));
 
-                if(DataItem.DiagnosisField.FieldType == DiagnosisFieldType.YesNo)
+                if(DataItem.DiagnosisField.FieldType == DiagnosisFieldType.Checkbox)
                 {
                     DataItem.IsChecked = !String.IsNullOrEmpty(Description);
                 }

@@ -3,6 +3,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Application
   public enum LoginModes
   {
     None,
-    Pin
+    Pin,
+    All
   }
 }

@@ -1,0 +1,33 @@
+using Xamarin.Forms;
+
+namespace Net.Cysavo.SpaManager.Mobile.App.Controls
+{
+    /// <summary>
+    /// Shows a single image filling the available space
+    /// </summary>
+    public class ImageViewer : ContentView
+    {
+        public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create
+        (
+            nameof(ImageSource),
+            typeof(ImageSource),
+            typeof(ImageViewer),
+            null,
+            propertyChanged: (bindable, oldValue, newValue) => ((ImageViewer)bindable).Image.Source = (ImageSource)newValue
+        );
+
+        public ImageViewer()
+        {
+            Image = new Image { Aspect = Aspect.AspectFit };
+            Content = Image;
+        }
+
+        public Image Image { get; }
+
+        public ImageSource ImageSource
+        {
+            get => (ImageSource)GetValue(ImageSourceProperty);
+            set => SetValue(ImageSourceProperty, value);
+        }
+    }
+}

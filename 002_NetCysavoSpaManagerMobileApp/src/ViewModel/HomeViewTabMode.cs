@@ -1,0 +1,9 @@
+namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
+{
+    public enum HomeViewTabMode
+    {
+        ShowAppointments,
+        ShowTasks,
+        ShowBoth
+    }
+}
