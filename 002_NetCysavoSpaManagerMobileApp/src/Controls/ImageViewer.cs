@@ -13,16 +13,16 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Controls
             typeof(ImageSource),
             typeof(ImageViewer),
             null,
-            propertyChanged: (bindable, oldValue, newValue) => ((ImageViewer)bindable).Image.Source = (ImageSource)newValue
+            propertyChanged: (bindable, oldValue, newValue) => ((ImageViewer)bindable)._image.Source = (ImageSource)newValue
         );
+
+        private readonly Image _image;
 
         public ImageViewer()
         {
-            Image = new Image { Aspect = Aspect.AspectFit };
-            Content = Image;
+            _image = new Image { Aspect = Aspect.AspectFit };
+            Content = _image;
         }
-
-        public Image Image { get; }
 
         public ImageSource ImageSource
         {
