@@ -37,7 +37,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel.Data
                 var dosesize = Product.Contents;
                 if(dosesize > 0)
                 {
-                    var dosage = $"{Product.Contents}{Product.ContentUnit}";
+                    var dosage = $"{Product.Contents}{Product.ContentUnitName}";
                     if(Product.ContentFactor > 0)
                     {
                         dosage = $"{Product.ContentFactor} x {dosage}";

@@ -9,7 +9,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Products
     [JsonIgnore]
     public ContentUnit ContentUnit { get; set; }
     [JsonProperty("ContentUnit")]
-    public string ContentUnitName { get { return ContentUnit?.Name; } }
+    public string ContentUnitName { get { return ContentUnit?.Name; } set { ContentUnit = value == null ? null : new ContentUnit { Name = value }; } }
     public decimal? Price { get; set; }
   }
 }
