@@ -116,9 +116,6 @@ namespace SalonService
                 store.Subsidiaries.Add(subsidiary);
                 store.Branches[subsidiary.Id] = branch;
                 branch.Cabins.ForEach(x => x.Subsidiary = subsidiary);
-                // The unit goes over the wire as a name only, so the seed gives it that way too.
-                for (var i = 0; i < branch.RetailProducts.Count; i++)
-                    branch.RetailProducts[i].ContentUnit = new ContentUnit { Name = (string)item["RetailProducts"][i]["ContentUnit"] };
 
                 foreach (JObject entry in item["Appointments"])
                 {
