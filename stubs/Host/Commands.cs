@@ -47,6 +47,7 @@ namespace SpaManagerMobile.Host
                     {
                         var (target, text) = Split(rest);
                         var picker = (Picker)Find(target, t => t is Picker);
+                        text = text.Trim('"');
                         var items = picker.Items.ToList();
                         var i = items.FindIndex(s => string.Equals(s, text, StringComparison.OrdinalIgnoreCase));
                         if (i < 0) i = items.FindIndex(s => s != null && s.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
@@ -109,6 +110,7 @@ namespace SpaManagerMobile.Host
         /// <summary>The element with the number, or the first fitting one whose text contains the given text.</summary>
         private object Find(string target, Func<object, bool> fits)
         {
+            target = target?.Trim('"');
             if (string.IsNullOrEmpty(target)) throw new HostError("Ziel fehlt (Nummer oder Text).");
             if (int.TryParse(target.Trim('[', ']'), out var n))
             {
