@@ -4,7 +4,8 @@ using Xamarin.Forms;
 namespace Net.Cysavo.SpaManager.Mobile.App.Controls
 {
     /// <summary>
-    /// A stack layout that shows one child per item of ItemsSource, made from ItemTemplate
+    /// A stack layout that shows one child per item of ItemsSource, made from ItemTemplate, and
+    /// follows the changes of an observable items source (through Xamarin.Forms' BindableLayout)
     /// </summary>
     public class ControlStack : StackLayout
     {
@@ -12,26 +13,19 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Controls
         (
             nameof(ItemsSource),
             typeof(IEnumerable),
-            typeof(ControlStack),
+            typeof(Layout<View>),
             null,
-            propertyChanged: (bindable, oldValue, newValue) => ((ControlStack)bindable)._builder.SetItems((IEnumerable)newValue)
+            propertyChanged: (bindable, oldValue, newValue) => BindableLayout.SetItemsSource(bindable, (IEnumerable)newValue)
         );
 
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create
         (
             nameof(ItemTemplate),
             typeof(DataTemplate),
-            typeof(ControlStack),
+            typeof(Layout<View>),
             null,
-            propertyChanged: (bindable, oldValue, newValue) => ((ControlStack)bindable)._builder.SetTemplate((DataTemplate)newValue)
+            propertyChanged: (bindable, oldValue, newValue) => BindableLayout.SetItemTemplate(bindable, (DataTemplate)newValue)
         );
-
-        private readonly ItemsBuilder _builder;
-
-        public ControlStack()
-        {
-            _builder = new ItemsBuilder(this);
-        }
 
         public IEnumerable ItemsSource
         {

@@ -8,30 +8,9 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Controls
     /// </summary>
     public class ItemGallery : FlexLayout
     {
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create
-        (
-            nameof(ItemsSource),
-            typeof(IEnumerable),
-            typeof(ItemGallery),
-            null,
-            propertyChanged: (bindable, oldValue, newValue) => ((ItemGallery)bindable)._builder.SetItems((IEnumerable)newValue)
-        );
+        public static readonly BindableProperty ItemsSourceProperty = ControlStack.ItemsSourceProperty;
 
-        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create
-        (
-            nameof(ItemTemplate),
-            typeof(DataTemplate),
-            typeof(ItemGallery),
-            null,
-            propertyChanged: (bindable, oldValue, newValue) => ((ItemGallery)bindable)._builder.SetTemplate((DataTemplate)newValue)
-        );
-
-        private readonly ItemsBuilder _builder;
-
-        public ItemGallery()
-        {
-            _builder = new ItemsBuilder(this);
-        }
+        public static readonly BindableProperty ItemTemplateProperty = ControlStack.ItemTemplateProperty;
 
         public IEnumerable ItemsSource
         {
