@@ -264,10 +264,10 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Services
             };
             SaveCredentials(credentials);
             var loginMode = await Repository.GetEmployeeLoginMode();
-            // all privileges?
+            // all privileges? (only for this salon's login)
+            Instance.Value._hasAllPrivileges = loginMode == LoginModes.All;
             if (loginMode == LoginModes.All)
             {
-                Instance.Value._hasAllPrivileges = true;
                 OpenHomeScreen();
             }
             // ask for pin
