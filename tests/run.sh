@@ -3,6 +3,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build SpaManagerMobile.sln -nologo -v q
+# A fresh service: the seed's days count from the day it starts, and it keeps every change while it runs.
+bash stubs/SalonService/start.sh stop
 bash stubs/SalonService/start.sh
 trap 'bash stubs/SalonService/start.sh stop' EXIT
 dotnet test tests/SpaManagerMobile.Tests/SpaManagerMobile.Tests.csproj --no-build -nologo

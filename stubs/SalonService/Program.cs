@@ -95,6 +95,7 @@ api.MapPost("Customers", (Session s) =>
     if (string.IsNullOrWhiteSpace(customer?.FirstName) && string.IsNullOrWhiteSpace(customer?.LastName))
         return s.Fail<Customer>("Bitte geben Sie einen Vor- oder Nachnamen ein.");
     customer.Name = $"{customer.FirstName} {customer.LastName}".Trim();
+    customer.Salutation = customer.Gender switch { 0 => "Herr", 1 => "Frau", _ => null };
     customer.IgnoredExceptions = null;
     if (customer.Id == 0)
     {

@@ -425,8 +425,9 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Repository
 
         private void HandleError(string errorResult)
         {
-            // A body that deserializes to null falls through to the HTML title lookup.
-            var error = Deserialize<ServiceErrorEventArgs>(errorResult);
+            // A body that is no JSON or deserializes to null falls through to the HTML title lookup.
+            ServiceErrorEventArgs error = null;
+            try { error = Deserialize<ServiceErrorEventArgs>(errorResult); } catch (JsonException) { }
             if (error != null)
             {
                 Debug.WriteLine(error.Message);
