@@ -62,7 +62,7 @@ namespace Syncfusion.SfSchedule.XForms
     }
 
     // StartHour/EndHour default to 8-20 here (free cells are listed one per hour, so a whole day would be long).
-    public class WeekViewSettings
+    public class ViewSettings
     {
         public double StartHour { get; set; } = 8;
         public double EndHour { get; set; } = 20;
@@ -71,18 +71,15 @@ namespace Syncfusion.SfSchedule.XForms
         public double TimeSlotBorderStrokeWidth { get; set; }
         public double VerticalLineStrokeWidth { get; set; }
         public Color VerticalLineColor { get; set; } = Color.Default;
+    }
+
+    public class WeekViewSettings : ViewSettings
+    {
         public WeekLabelSettings WeekLabelSettings { get; set; } = new WeekLabelSettings();
     }
 
-    public class DayViewSettings
+    public class DayViewSettings : ViewSettings
     {
-        public double StartHour { get; set; } = 8;
-        public double EndHour { get; set; } = 20;
-        public Color NonWorkingHoursTimeSlotColor { get; set; } = Color.Default;
-        public Color NonWorkingHoursTimeSlotBorderColor { get; set; } = Color.Default;
-        public double TimeSlotBorderStrokeWidth { get; set; }
-        public double VerticalLineStrokeWidth { get; set; }
-        public Color VerticalLineColor { get; set; } = Color.Default;
         public DayLabelSettings DayLabelSettings { get; set; } = new DayLabelSettings();
     }
 
@@ -248,8 +245,9 @@ namespace Syncfusion.SfSchedule.XForms
             if (_visibleDates == null)
                 return;
             var week = ScheduleView == ScheduleView.WeekView;
-            var startHour = (int)Math.Floor(week ? WeekViewSettings?.StartHour ?? 8 : DayViewSettings?.StartHour ?? 8);
-            var endHour = (int)Math.Ceiling(week ? WeekViewSettings?.EndHour ?? 20 : DayViewSettings?.EndHour ?? 20);
+            var settings = week ? (ViewSettings)WeekViewSettings : DayViewSettings;
+            var startHour = (int)Math.Floor(settings?.StartHour ?? 8);
+            var endHour = (int)Math.Ceiling(settings?.EndHour ?? 20);
             var timeFormat = (week ? WeekViewSettings?.WeekLabelSettings?.TimeFormat : DayViewSettings?.DayLabelSettings?.TimeFormat) ?? "HH:mm";
             var mapping = AppointmentMapping ?? new ScheduleAppointmentMapping();
 
