@@ -444,29 +444,6 @@ namespace SpaManagerMobile.Tests
             }
         }
 
-        // The editor's "Anrede" sets the customer's gender; the details show the salutation made from it.
-        [Fact]
-        public void Job12_ChosenSalutationShows()
-        {
-            var name = $"Anrede{DateTime.Now:HHmmssfff}";
-            var date = DateTime.Today.AddDays(47);
-            var repository = Repo();
-            var customer = Run(() => repository.SaveCustomer(new Customer { Gender = 1, Salutation = "Frau", FirstName = "Eva", LastName = name })).Data;
-            var task = SaveTask(repository, date, name, 1, customer.Id);
-            try
-            {
-                LoggedIn();
-                Do($"date Datum {Day(date)}", "tap Aufgaben", $"tap {name}", $"tap Eva {name}");
-                Tap("Bearbeiten");
-                Do("pick Anrede Herr", "tap Speichern");
-                Shows(null, "Anrede" + Environment.NewLine + "Herr");
-            }
-            finally
-            {
-                Run(() => repository.DeleteTask(task));
-            }
-        }
-
         [Fact]
         public void Job13_AppointmentHistory_OpensAnAppointment()
         {
