@@ -196,7 +196,7 @@ namespace SpaManagerMobile.Host
             }
         }
 
-        /// <summary>The phone's back key: closes an open dialog (as cancelled), else goes to the page.</summary>
+        /// <summary>The phone's back key: closes an open dialog (as dismissed), else goes to the page.</summary>
         private void Back()
         {
             var dialog = _dialogs.LastOrDefault();
@@ -206,7 +206,8 @@ namespace SpaManagerMobile.Host
                 switch (dialog)
                 {
                     case AlertArguments a: a.SetResult(false); break;
-                    case ActionSheetArguments s: s.SetResult(s.Cancel); break;
+                    // Android's action sheet, dismissed without a choice, answers null.
+                    case ActionSheetArguments s: s.SetResult(null); break;
                     case PromptArguments p: p.SetResult(null); break;
                 }
                 return;

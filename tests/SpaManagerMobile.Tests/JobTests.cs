@@ -125,6 +125,8 @@ namespace SpaManagerMobile.Tests
             Assert.Contains("Thomas Schulz", screen);
             Assert.DoesNotContain("Julia Meyer", screen);
             Do("tap Filter", "answer Alle Mitarbeiter/-innen");
+            // Dismissed without a choice: the filter stays.
+            Assert.Contains("Julia Meyer", Do("tap Filter", "back"));
 
             screen = Do("tap Neu");
             Page<EditAppointmentScreen>();
@@ -203,6 +205,7 @@ namespace SpaManagerMobile.Tests
             var repository = Repo();
             var cancelled = SaveAppointment(repository, date, "10:00", "11:00", 1, 1, 2, 2);
             var deleted = SaveAppointment(repository, date, "12:00", "13:00", 2, 2, 3, 3);
+            var gone = SaveAppointment(repository, date, "14:00", "15:00", 3, 1, 4, 3);
             try
             {
                 LoggedIn();
@@ -231,6 +234,20 @@ namespace SpaManagerMobile.Tests
                 Assert.DoesNotContain("Sabine Fischer", screen);
                 Assert.DoesNotContain(Run(() => repository.GetAppointments(date)), a => a.Id == deleted);
 
+                // Deleted elsewhere while open: cancelling and editing show the service's message, and the screen stays.
+                Do("tap Michael Weber");
+                Run(() => repository.DeleteAppointment(gone));
+                Do("tap Stornieren", "back");
+                Shows(Do("tap Stornieren", "answer Krankheit"), "Der Termin wurde nicht gefunden.");
+                Do("answer OK");
+                Page<SingleAppointmentScreen>();
+                Shows(Do("tap Bearbeiten"), "Der Termin wurde nicht gefunden.");
+                // Back from the editor: the appointment screen reloads and says so once more.
+                Shows(Do("answer OK", "back"), "Der Termin wurde nicht gefunden.");
+                Do("answer OK");
+                Page<SingleAppointmentScreen>();
+                Do("back");
+
                 // A read-only appointment offers no changes and answers them with an alert.
                 screen = Do($"date Datum {Day(DateTime.Today)}", "tap Sabine Fischer");
                 Assert.Contains("Bereits abgerechnet.", screen);
@@ -242,6 +259,7 @@ namespace SpaManagerMobile.Tests
             {
                 Run(() => repository.DeleteAppointment(cancelled));
                 Run(() => repository.DeleteAppointment(deleted));
+                Run(() => repository.DeleteAppointment(gone));
             }
         }
 
@@ -316,6 +334,8 @@ namespace SpaManagerMobile.Tests
             var name = $"Aufgabe{DateTime.Now:HHmmssfff}";
             var repository = Repo();
             var id = SaveTask(repository, date, name, 1, 2);
+            var goneName = $"Entfällt{DateTime.Now:HHmmssfff}";
+            var gone = SaveTask(repository, date, goneName, 2);
             try
             {
                 LoggedIn();
@@ -336,10 +356,21 @@ namespace SpaManagerMobile.Tests
                 Assert.DoesNotContain(name, screen);
                 Assert.Empty(Host.Dialogs);
                 Assert.DoesNotContain(Run(() => repository.GetTasks(date)), t => t.Id == id);
+
+                // Deleted elsewhere while open: deleting and editing show the service's message, and the screen stays.
+                Do($"tap {goneName}");
+                Run(() => repository.DeleteTask(gone));
+                Shows(Do("tap Löschen", "answer OK"), "Die Aufgabe wurde nicht gefunden.");
+                Do("answer OK");
+                Page<SingleTaskScreen>();
+                Shows(Tap("Bearbeiten"), "Die Aufgabe wurde nicht gefunden.");
+                Do("answer OK", "back");
+                Page<SingleTaskScreen>();
             }
             finally
             {
                 Run(() => repository.DeleteTask(id));
+                Run(() => repository.DeleteTask(gone));
             }
         }
 

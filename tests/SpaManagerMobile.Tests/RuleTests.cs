@@ -43,6 +43,7 @@ namespace SpaManagerMobile.Tests
 
             CacheProvider.ClearCache<Cabin>();
             Assert.Null(CacheProvider.GetItemCache<Cabin>());
+            CacheProvider.Remove(new Cabin { Id = 1 });
             Assert.Single(CacheProvider.GetItemCache<Device>());
             CacheProvider.ClearAllCaches();
             Assert.Null(CacheProvider.GetItemCache<Device>());
@@ -63,6 +64,10 @@ namespace SpaManagerMobile.Tests
             // The models carry dates and times through these strings.
             var appointment = new Appointment { DateProxy = "20240229", StartTimeProxy = "07:05", EndTimeProxy = "08:00" };
             Assert.Equal(("20240229", "07:05", "08:00"), (appointment.DateProxy, appointment.StartTimeProxy, appointment.EndTimeProxy));
+            // The booked block: set-up time before the start, wrap-up time after the end.
+            appointment.SetUpTime = 10;
+            appointment.WrapUpTime = 5;
+            Assert.Equal((moment.Date.AddMinutes(415), moment.Date.AddMinutes(485)), (appointment.ScheduledStart, appointment.ScheduledEnd));
             Assert.Equal(new DateTime(1900, 1, 1), new ScheduleTask { DateProxy = null }.Date);
         }
 
@@ -143,6 +148,11 @@ namespace SpaManagerMobile.Tests
         [Fact]
         public void AppointmentViewModel_DurationFollowsTreatmentsAndTimes()
         {
+            // A loaded additional treatment, changed: the duration follows.
+            var loaded = Appointment(15);
+            loaded.AdditionalTreatments[0].Treatment = new Treatment { Id = 2, Duration = 20 };
+            Assert.Equal(20, loaded.Duration);
+
             var appointment = Appointment(15);
             appointment.MainTreatment = new Treatment { Id = 1, Duration = 60, SetUpTime = 10, WrapUpTime = 5 };
             Assert.Equal((75, new TimeSpan(10, 15, 0)), (appointment.Duration, appointment.EndTime.Value));
@@ -186,6 +196,10 @@ namespace SpaManagerMobile.Tests
             // The list of additional treatments returns only chosen ones; a read-only appointment tracks no lists.
             appointment.AdditionalTreatments.Add(new AdditionalTreatmentViewModel(new AdditionalTreatment()));
             Assert.Single(appointment.ReturnDataItem().Treatments);
+            // Products and devices return as the lists hold them.
+            appointment.IncludedProducts.Add(new IncludedProductViewModel(new AppointmentProduct { Quantity = 2 }));
+            appointment.Devices.Add(new Device { Id = 4 });
+            Assert.Equal((2, 4), (appointment.ReturnDataItem().Products.Single().Quantity.Value, appointment.ReturnDataItem().Devices.Single().Id));
             var readOnly = new AppointmentViewModel(new Appointment { IsReadonly = true });
             readOnly.Devices.Add(new Device { Id = 1 });
             Assert.False(readOnly.HasChanges);
@@ -333,6 +347,9 @@ namespace SpaManagerMobile.Tests
                 Assert.Equal("3,6,7", Day());
                 home.SelectedEmployee = null;
                 Assert.Equal("1,2,3,6,7", Day());
+                // A day whose items could not be loaded shows none of the previous day's.
+                day.UpdateFrom(new CarouselViewModel(DateTime.Today.AddDays(1), null, null, home));
+                Assert.Equal("", Day());
                 // Calendar: an appointment shows for each of its employees.
                 Assert.Equal("1,2", home.Shown());
                 home.SelectedEmployee = lena;

@@ -136,12 +136,15 @@ namespace SpaManagerMobile.Tests
         public void Login_UnknownModeAndNoSubsidiary()
         {
             using var service = new FakeService(path =>
-                path.EndsWith("App/Version") ? (200, "1")
+                path.EndsWith("App/Version") ? (path.Contains("/kaputt/") ? (500, "Interner Fehler") : (200, "1"))
                 : path.EndsWith("App/LoginMode") ? (200, path.Contains("/kiosk/") ? "Kiosk" : "Pin")
                 : path.EndsWith("Users/1111") ? (200, "{\"Id\":9,\"Privileges\":[]}")
                 : path.EndsWith("Subsidiaries") ? (200, "[]") : (404, ""));
             var host = service.Url.Substring("https://".Length);
             Open();
+            // A version probe that fails: no login.
+            Shows(Do($"type Salon kaputt@{host}", "type Passwort x", "tap Anmelden"), "Salon-Name oder Passwort ist falsch.");
+            Do("answer OK");
             var screen = Do($"type Salon kiosk@{host}", "type Passwort x", "tap Anmelden");
             Shows(screen, "MELDUNG: Fehler", "Unbekannter Anmeldemodus: None");
             Do("answer OK");

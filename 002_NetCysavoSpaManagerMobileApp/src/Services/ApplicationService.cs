@@ -381,7 +381,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Services
             var viewModel = (HomeViewModel)pageContent.BindingContext;
             viewModel.Mode = mode;
             viewModel.Date = date;
-            ToggleHomeScreen(HomeScreenTypeTabbed, date);
+            OpenPage(new NavigationPage(pageContent));
         }
 
         public static bool DataHasChanged

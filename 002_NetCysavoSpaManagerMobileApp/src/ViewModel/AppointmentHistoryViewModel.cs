@@ -15,7 +15,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
         public AppointmentHistoryViewModel(int customerId) 
         {
             Appointments = new ObservableCollection<Appointment>();
-            Task.Run( async () =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread( async () =>
             {
                 await LoadCustomer(customerId);
                 await LoadAppointments(customerId);
@@ -47,6 +47,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
         private async Task LoadCustomer(int customerId) 
         {
             var data = await ApplicationService.Repository.GetCustomer(customerId);
+            if (data == null) return;
             Customer =  new CustomerViewModel(data);
             InvokePropertyChanged("Customer");
             InvokePropertyChanged("Title");
@@ -55,6 +56,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
         private async Task LoadAppointments(int customerId) 
         {
             var data = await ApplicationService.Repository.GetAppointmentsByCustomer(customerId);
+            if (data == null) return;
             foreach (var appointment in data) 
             {
                 Appointments.Add(appointment);

@@ -69,6 +69,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                 new BaseItem(){Id = 1, Name = Resources.Labels.Female},
                 new BaseItem(){Id = 2, Name = Resources.Labels.Diverse}
             };
+            InvokePropertyChanged(nameof(Genders));
 
             Customer = new CustomerViewModel(data);
 

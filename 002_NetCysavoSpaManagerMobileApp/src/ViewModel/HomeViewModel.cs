@@ -178,7 +178,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
             employees.Insert(0, _allEmployees);
             var actionSheetResult = await Application.Current.MainPage.DisplayActionSheet(Labels.View, Labels.Cancel,
                 null, employees.OrderBy(x => x.Name).Select(x => x.Name).ToArray());
-            if (actionSheetResult == Labels.Cancel) return;
+            if (actionSheetResult == null || actionSheetResult == Labels.Cancel) return;
             SelectedEmployee = employees.First(x => x.Name == actionSheetResult);
         }
 

@@ -111,7 +111,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                     Date = DateTime.Now
                 };
 
-                var stream = photo.GetStream();
+                using (var stream = photo.GetStream())
                 using (var ms = new MemoryStream())
                 {
                     await stream.CopyToAsync(ms);

@@ -272,7 +272,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
         public async void OnBackButtonClicked()
         {
             //There are no changes.
-            if (!Appointment.HasChanges && !_employeesChanged)
+            if (Appointment?.HasChanges != true && !_employeesChanged)
             {
                 ApplicationService.CloseCurrentPage();
                 return;
@@ -334,13 +334,19 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
             string[] options = reasons.Select(x => x.Name).ToArray();
 
             string selectedReason = await ApplicationService.Choose(Messages.SelectCancellationReason, options);
-            if (selectedReason == Labels.Cancel) return;
+            if (selectedReason == null || selectedReason == Labels.Cancel) return;
 
             Appointment.CancellationReason = reasons.First(x => x.Name == selectedReason);
             IMobileRepository repository = ApplicationService.Repository;
             ServiceResult<Appointment> success = await repository.SaveAppointment(Appointment.ReturnDataItem());
             if (success == null)
             {
+                return;
+            }
+
+            if (success.Success == false)
+            {
+                await ApplicationService.Alert(Messages.ErrorTitle, success.Message);
                 return;
             }
 
@@ -502,6 +508,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
             }
 
             SelectedEmployees = new ObservableCollection<SelectedEmployeeViewModel>();
+            InvokePropertyChanged(nameof(SelectedEmployees));
             foreach (Employee employee in Appointment.Employees)
             {
 
@@ -677,7 +684,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
         /// </summary>
         public void PreserveState()
         {
-            Appointment.PreserveState();
+            Appointment?.PreserveState();
         }
 
 

@@ -134,8 +134,8 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
             get
             {
                 if (Photo?.ImageData == null) return null;
-                MemoryStream ms = new MemoryStream(Photo?.ImageData);
-                return ImageSource.FromStream(() => ms);
+                var data = Photo.ImageData;
+                return ImageSource.FromStream(() => new MemoryStream(data));
             }
         }
 

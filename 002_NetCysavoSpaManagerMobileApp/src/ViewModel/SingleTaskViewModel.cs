@@ -107,7 +107,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                 _task.PropertyChanged += OnTaskPropertyChanged;
                 InvokePropertyChanged();
                 InvokePropertyChanged("Title");
-                InvokePropertyChanged("Title");
+                InvokePropertyChanged("EditTitle");
             }
         }
 
@@ -193,13 +193,14 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
 
             var repository = ApplicationService.Repository;
             bool result = await repository.DeleteTask(Task.Id);
+            if (!result) return;
             ApplicationService.DataHasChanged = true;
             ApplicationService.CloseCurrentPage();
         }
 
         public async void HandleBackButton()
         {
-            if (!Task.HasChanges)
+            if (Task?.HasChanges != true)
             {
                 ApplicationService.CloseCurrentPage();
                 return;
@@ -256,6 +257,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
             {
                 data = await ApplicationService.Repository
                     .GetTask(_taskId);
+                if (data == null) return;
                 CanEdit = data.UserCanEdit;
                 CanDelete = data.UserCanDelete;
             }

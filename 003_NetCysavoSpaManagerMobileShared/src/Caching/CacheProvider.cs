@@ -83,7 +83,7 @@ namespace	Net.Cysavo.SpaManager.Mobile.Shared.Caching
     public static void Remove<T>(T item)
     {
       var cache = GetItemCache<T>();
-      if (cache.Contains(item))
+      if (cache != null && cache.Contains(item))
       {
         var entries = CacheDictionary[typeof(T)];
         var entry = entries.First(e => Equals(e.Value, item));

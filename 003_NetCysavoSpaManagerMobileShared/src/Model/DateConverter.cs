@@ -11,14 +11,14 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model
     {
       if( dateTime == null )
         return null;
-      return string.Format( "{0:HH:mm}", dateTime );
+      return string.Format( CultureInfo.InvariantCulture, "{0:HH:mm}", dateTime );
     }
 
     public static DateTime? TimeFromString( string timeString )
     {
       if( string.IsNullOrEmpty( timeString ) )
         return null;
-      var time = DateTime.ParseExact( timeString, "HH:mm", CultureInfo.CurrentCulture );
+      var time = DateTime.ParseExact( timeString, "HH:mm", CultureInfo.InvariantCulture );
       var result = new DateTime( 1900, 1, 1 ).Add( time.TimeOfDay );
       return result;
     }
@@ -27,14 +27,14 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model
     {
       if( dateTime == null )
         return null;
-      return string.Format( "{0:yyyyMMdd}", dateTime );
+      return string.Format( CultureInfo.InvariantCulture, "{0:yyyyMMdd}", dateTime );
     }
 
     public static DateTime? DateFromString( string dateString )
     {
       if( string.IsNullOrEmpty( dateString ) )
         return null;
-      var date = DateTime.ParseExact( dateString, "yyyyMMdd", CultureInfo.CurrentCulture );
+      var date = DateTime.ParseExact( dateString, "yyyyMMdd", CultureInfo.InvariantCulture );
       return date;
     }
 
@@ -42,14 +42,14 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model
     {
       if( dateTime == null )
         return null;
-      return string.Format("{0:yyyyMMdd HH:mm:ss}", dateTime);
+      return string.Format(CultureInfo.InvariantCulture, "{0:yyyyMMdd HH:mm:ss}", dateTime);
     }
 
     public static DateTime? DateTimeFromString(string timeString)
     {
       if( string.IsNullOrEmpty( timeString ) )
         return null;
-      var date = DateTime.ParseExact(timeString, "yyyyMMdd HH:mm:ss", CultureInfo.CurrentCulture);
+      var date = DateTime.ParseExact(timeString, "yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture);
       return date;
     }
 

@@ -90,7 +90,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Repository
             try
             {
                 // Errors are suppressed here, so a failed probe raises no service error event. A
-                // 401 or a request failure yields null and so "ERROR".
+                // 401, another error status or a request failure yields null and so "ERROR".
                 var version = await GetString("App/Version", true);
                 // Runs whenever the probe returns, so lookups cached under the previous
                 // credentials are never reused.
@@ -172,7 +172,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Repository
 
         public async Task<IList<Customer>> FindCustomers(string query)
         {
-            var customers = await GetObject<IList<Customer>>($"Customers/?query={query}");
+            var customers = await GetObject<IList<Customer>>($"Customers/?query={Uri.EscapeDataString(query ?? "")}");
             return customers;
         }
 
@@ -402,11 +402,10 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Repository
                     return null;
                 }
 
-                // With suppressErrors set, a non-success body other than 401 is returned to the
-                // caller as if it were a result.
-                if (!response.IsSuccessStatusCode && !suppressErrors)
+                // With suppressErrors set, a non-success status gives null without raising an error.
+                if (!response.IsSuccessStatusCode)
                 {
-                    HandleError(result);
+                    if (!suppressErrors) HandleError(result);
                     return null;
                 }
 

@@ -63,6 +63,8 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel.Data
                 AdditionalTreatments = new ObservableCollection<AdditionalTreatmentViewModel>(item.Treatments.Select(x => new AdditionalTreatmentViewModel(x)));
             }
             AdditionalTreatments.CollectionChanged += (obj, e) => { CalculateDuration(); };
+            foreach( var treatment in AdditionalTreatments )
+                treatment.PropertyChanged += OnAdditionalTreatmentPropertyChanged;
 
             if( item.Products == null )
             {
@@ -263,6 +265,8 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel.Data
                 .Where(x => x.Treatment != null)
                 .Select(x => x.ReturnDataItem())
                 .ToList();
+            DataItem.Products = IncludedProducts.Select(x => x.ReturnDataItem()).ToList();
+            DataItem.Devices = Devices;
         }
 
         public Color Color { get; set; }

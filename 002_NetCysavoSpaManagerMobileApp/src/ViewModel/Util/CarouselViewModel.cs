@@ -89,8 +89,8 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel.Util
         private void FilterList<T>(IEnumerable<T> source, ICollection<T> destination)
             where T : CalendarItem
         {
-            if (source == null) return;
             destination.Clear();
+            if (source == null) return;
             foreach (var item in source)
             {
                 if (CompliesToFilter(item))

@@ -76,7 +76,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule
         var end = EndTime.Value;
         result = result.Add( end.TimeOfDay );
         if( WrapUpTime.HasValue )
-          result = result.AddMinutes( -WrapUpTime.Value );
+          result = result.AddMinutes( WrapUpTime.Value );
         return result;
       }
     }
