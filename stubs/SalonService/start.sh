@@ -59,7 +59,7 @@ trust() {
 }
 
 build() {
-    local shared="$DIR/../../003_NetCysavoSpaManagerMobileShared"
+    local shared="$DIR/../../SpaManagerMobile.Shared"
     if [ ! -f "$DLL" ] || [ -n "$(find "$DIR" "$shared" \( -path '*/obj' -o -path '*/bin' \) -prune -o \
             \( -name '*.cs' -o -name '*.csproj' -o -name seed.json \) -newer "$DLL" -print -quit)" ]; then
         dotnet build "$DIR/SalonService.csproj" -nologo -v q >"$RUN/build.log" 2>&1 || { cat "$RUN/build.log"; exit 1; }
