@@ -38,28 +38,26 @@ namespace Net.Cysavo.SpaManager.Mobile.App
 			removeEmployeeIcon.Text = "\uF00D";
 			removeEmployeeIcon.FontAttributes = FontAttributes.Bold;
 
-			var tapRemoveBinding = new Binding ("BindingContext.RemoveEmployeeCommand", source: EmployeeStack);
-			var tapRemoveCommand = new TapGestureRecognizer ();
-			tapRemoveCommand.SetBinding (TapGestureRecognizer.CommandProperty, tapRemoveBinding);
-			tapRemoveCommand.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("."));
-			tapRemoveCommand.NumberOfTapsRequired = 1;
-			removeEmployeeIcon.GestureRecognizers.Add(tapRemoveCommand);
+			var removeTap = new TapGestureRecognizer ();
+			removeTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.RemoveEmployeeCommand", source: EmployeeStack));
+			removeTap.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("."));
+			removeTap.NumberOfTapsRequired = 1;
+			removeEmployeeIcon.GestureRecognizers.Add(removeTap);
 
 			employeeStack.Children.Add(removeEmployeeIcon);
 
-			var addEmployeeIcon = new Label { Margin = new Thickness (5) };
-			addEmployeeIcon.FontFamily = (string)Application.Current.Resources ["FontAwesome"];
-			addEmployeeIcon.Text = "\uF054";
-			addEmployeeIcon.FontAttributes = FontAttributes.Bold;
+			var searchEmployeeIcon = new Label { Margin = new Thickness (5) };
+			searchEmployeeIcon.FontFamily = (string)Application.Current.Resources ["FontAwesome"];
+			searchEmployeeIcon.Text = "\uF054";
+			searchEmployeeIcon.FontAttributes = FontAttributes.Bold;
 
-			var tapAddBinding = new Binding ("BindingContext.SearchEmployeeCommand", source: EmployeeStack);
-			var tapAddCommand = new TapGestureRecognizer ();
-			tapAddCommand.SetBinding (TapGestureRecognizer.CommandProperty, tapAddBinding);
-			tapAddCommand.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("."));
-			tapAddCommand.NumberOfTapsRequired = 1;
-			addEmployeeIcon.GestureRecognizers.Add(tapAddCommand);
+			var searchTap = new TapGestureRecognizer ();
+			searchTap.SetBinding (TapGestureRecognizer.CommandProperty, new Binding ("BindingContext.SearchEmployeeCommand", source: EmployeeStack));
+			searchTap.SetBinding (TapGestureRecognizer.CommandParameterProperty, new Binding ("."));
+			searchTap.NumberOfTapsRequired = 1;
+			searchEmployeeIcon.GestureRecognizers.Add(searchTap);
 
-			employeeStack.Children.Add(addEmployeeIcon);
+			employeeStack.Children.Add(searchEmployeeIcon);
 
 			return employeeStack;
 		}

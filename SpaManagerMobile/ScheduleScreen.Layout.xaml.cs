@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 using Syncfusion.SfSchedule.XForms;
 using Net.Cysavo.SpaManager.Mobile.App.Controls;
 using Net.Cysavo.SpaManager.Mobile.App.Converters;
+using Net.Cysavo.SpaManager.Mobile.App.Services;
 
 namespace Net.Cysavo.SpaManager.Mobile.App
 {
@@ -116,11 +117,11 @@ namespace Net.Cysavo.SpaManager.Mobile.App
 			var loadingGrid = new Grid();
 			loadingGrid.SetBinding(Grid.OpacityProperty, "IsRunning", converter: opacityConverter);
 			loadingGrid.RowSpacing = 0;
-            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            loadingGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
 			Grid.SetRow(DatePicker, 0);
 			DatePicker.SetBinding(DatePicker.DateProperty, new Binding("Date", mode: BindingMode.TwoWay));
@@ -129,23 +130,23 @@ namespace Net.Cysavo.SpaManager.Mobile.App
             DatePicker.TextColor = (Color)LookupResource("SpaWhite");
 			loadingGrid.Children.Add(DatePicker);
 
-			var hamburgerMenu = new StackLayout()
+			var viewSelector = new StackLayout()
 			{
 				Orientation = StackOrientation.Horizontal,
 				Padding = 2
 			};
-			Grid.SetRow(hamburgerMenu, 1);
+			Grid.SetRow(viewSelector, 1);
 
-			var viewLabel = new Label()
+			var weekLabel = new Label()
 			{
 				Text = "WOCHE"
 			};
-			viewLabel.SetBinding(Label.TextDecorationsProperty, new Binding("IsWeekView", converter: underlineConverter));
-			viewLabel.Margin = new Thickness(5);
+			weekLabel.SetBinding(Label.TextDecorationsProperty, new Binding("IsWeekView", converter: underlineConverter));
+			weekLabel.Margin = new Thickness(5);
 			var displayWeek = new TapGestureRecognizer();
 			displayWeek.SetBinding(TapGestureRecognizer.CommandProperty, "DisplayWeekCommand");
-			viewLabel.GestureRecognizers.Add(displayWeek);
-			hamburgerMenu.Children.Add(viewLabel);
+			weekLabel.GestureRecognizers.Add(displayWeek);
+			viewSelector.Children.Add(weekLabel);
 
 			var dayLabel = new Label()
 			{
@@ -156,9 +157,9 @@ namespace Net.Cysavo.SpaManager.Mobile.App
 			var displayDay = new TapGestureRecognizer();
 			displayDay.SetBinding(TapGestureRecognizer.CommandProperty, "DisplayDayCommand");
 			dayLabel.GestureRecognizers.Add(displayDay);
-			hamburgerMenu.Children.Add(dayLabel);
+			viewSelector.Children.Add(dayLabel);
 
-			loadingGrid.Children.Add(hamburgerMenu);
+			loadingGrid.Children.Add(viewSelector);
 
 			Grid.SetRow(Schedule, 2);
 			Schedule.Margin = new Thickness(0);
@@ -238,9 +239,9 @@ namespace Net.Cysavo.SpaManager.Mobile.App
 			tabbarContainer.SetBinding(Grid.IsVisibleProperty, new Binding("IsToolbarVisible", source: this));
 
 			var tabbar = new Grid();
-			tabbar.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-			tabbar.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-			tabbar.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+			tabbar.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+			tabbar.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+			tabbar.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
 			var appointmentsTabbar = new StackLayout 
 			{ 
@@ -264,18 +265,18 @@ namespace Net.Cysavo.SpaManager.Mobile.App
             appointmentsIcon.GestureRecognizers.Add(appointmentsShowAppointments);
 			appointmentsTabbar.Children.Add(appointmentsIcon);
 
-			var appointmentsLable = new Label()
+			var appointmentsLabel = new Label()
 			{
                 Text = "Termine",
                 HorizontalTextAlignment = TextAlignment.Center,
                 Margin = new Thickness(0),
             };
-            appointmentsLable.SetDynamicResource(StyleProperty, "AppointmentsTabStyle");
+            appointmentsLabel.SetDynamicResource(StyleProperty, "AppointmentsTabStyle");
             var appointmentsShowAppointments2 = new TapGestureRecognizer();
             appointmentsShowAppointments2.SetBinding(TapGestureRecognizer.CommandProperty, "ShowAppointmentsCommand");
             appointmentsShowAppointments2.NumberOfTapsRequired = 1;
-            appointmentsLable.GestureRecognizers.Add(appointmentsShowAppointments2);
-            appointmentsTabbar.Children.Add(appointmentsLable);
+            appointmentsLabel.GestureRecognizers.Add(appointmentsShowAppointments2);
+            appointmentsTabbar.Children.Add(appointmentsLabel);
 
 			tabbar.Children.Add(appointmentsTabbar);
 
@@ -301,18 +302,18 @@ namespace Net.Cysavo.SpaManager.Mobile.App
             tasksIcon.GestureRecognizers.Add(tasksShowTasks);
 			tasksTabbar.Children.Add(tasksIcon);
 
-			var tasksLable = new Label()
+			var tasksLabel = new Label()
 			{
                 Text = "Aufgaben",
                 HorizontalTextAlignment = TextAlignment.Center,
                 Margin = new Thickness(0),
             };
-            tasksLable.SetDynamicResource(StyleProperty, "TasksTabStyle");
+            tasksLabel.SetDynamicResource(StyleProperty, "TasksTabStyle");
 			var tasksShowTasks2 = new TapGestureRecognizer();
             tasksShowTasks2.SetBinding(TapGestureRecognizer.CommandProperty, "ShowTasksCommand");
             tasksShowTasks2.NumberOfTapsRequired = 1;
-            tasksLable.GestureRecognizers.Add(tasksShowTasks2);
-            tasksTabbar.Children.Add(tasksLable);
+            tasksLabel.GestureRecognizers.Add(tasksShowTasks2);
+            tasksTabbar.Children.Add(tasksLabel);
 
 			tabbar.Children.Add(tasksTabbar);
 
@@ -324,7 +325,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App
 			};
 			Grid.SetColumn(toggle, 2);
 
-			var toggleShowToolbar = new Label
+			var toggleIcon = new Label
 			{
 				FontFamily = (string)LookupResource("FontAwesome"),
 				Text = "\uf073",
@@ -333,27 +334,27 @@ namespace Net.Cysavo.SpaManager.Mobile.App
 				Margin = new Thickness(0),
 				TextColor = Color.White
 			};
-			toggleShowToolbar.SetDynamicResource(StyleProperty, "TasksTabStyle");
-			var toggleShowToolbarHomeScreen = new TapGestureRecognizer();
-            toggleShowToolbarHomeScreen.SetBinding(TapGestureRecognizer.CommandProperty, "ToggleHomeScreenCommand");
-            toggleShowToolbarHomeScreen.CommandParameter = "schedule";
-            toggleShowToolbarHomeScreen.NumberOfTapsRequired = 1;
-			toggleShowToolbar.GestureRecognizers.Add(toggleShowToolbarHomeScreen);
-			toggle.Children.Add(toggleShowToolbar);
+			toggleIcon.SetDynamicResource(StyleProperty, "TasksTabStyle");
+			var toggleHomeScreen = new TapGestureRecognizer();
+            toggleHomeScreen.SetBinding(TapGestureRecognizer.CommandProperty, "ToggleHomeScreenCommand");
+            toggleHomeScreen.CommandParameter = ApplicationService.HomeScreenTypeSchedule;
+            toggleHomeScreen.NumberOfTapsRequired = 1;
+			toggleIcon.GestureRecognizers.Add(toggleHomeScreen);
+			toggle.Children.Add(toggleIcon);
 
-			var toggleShowToolbarLabel = new Label 
+			var toggleLabel = new Label 
 			{ 
 				Text = "Terminplaner",
 				HorizontalTextAlignment = TextAlignment.Center,
 				Margin = new Thickness(0),
 				TextColor = Color.White
 			};
-			var toggleShowToolbarHomeScreen2 = new TapGestureRecognizer();
-            toggleShowToolbarHomeScreen2.SetBinding(TapGestureRecognizer.CommandProperty, "ToggleHomeScreenCommand");
-            toggleShowToolbarHomeScreen2.CommandParameter = "schedule";
-            toggleShowToolbarHomeScreen2.NumberOfTapsRequired = 1;
-			toggleShowToolbarLabel.GestureRecognizers.Add(toggleShowToolbarHomeScreen2);
-			toggle.Children.Add(toggleShowToolbarLabel);
+			var toggleHomeScreen2 = new TapGestureRecognizer();
+            toggleHomeScreen2.SetBinding(TapGestureRecognizer.CommandProperty, "ToggleHomeScreenCommand");
+            toggleHomeScreen2.CommandParameter = ApplicationService.HomeScreenTypeSchedule;
+            toggleHomeScreen2.NumberOfTapsRequired = 1;
+			toggleLabel.GestureRecognizers.Add(toggleHomeScreen2);
+			toggle.Children.Add(toggleLabel);
 
 			tabbar.Children.Add(toggle);
 

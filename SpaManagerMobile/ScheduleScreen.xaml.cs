@@ -6,7 +6,6 @@ using Net.Cysavo.SpaManager.Mobile.Shared.Model.Data;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfSchedule.XForms;
-using Text = Xamarin.Forms.Label;
 
 namespace Net.Cysavo.SpaManager.Mobile.App
 {
@@ -52,7 +51,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App
                 Spacing = 0
             };
 
-            var text = new Text
+            var customerLabel = new Label
             {
                 Text = appointment.Customer == null ? "(Ohne Kunden)" : appointment.Customer.Name,
                 TextColor = (Color)Application.Current.Resources["SpaPurple"],
@@ -60,9 +59,9 @@ namespace Net.Cysavo.SpaManager.Mobile.App
                 LineBreakMode = LineBreakMode.NoWrap
             };
 
-            stackLayout.Children.Add(text);
+            stackLayout.Children.Add(customerLabel);
 
-            var text2 = new Text
+            var nameLabel = new Label
             {
                 Text = appointment.Name,
                 TextColor = Color.White,
@@ -70,7 +69,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App
                 LineBreakMode = LineBreakMode.NoWrap
             };
 
-            stackLayout.Children.Add(text2);
+            stackLayout.Children.Add(nameLabel);
 
             args.view = stackLayout;
         }

@@ -102,7 +102,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App
 
         protected void FixToolbar()
         {
-            if (Device.RuntimePlatform != "Android") return;
+            if (Device.RuntimePlatform != Device.Android) return;
             Device.BeginInvokeOnMainThread(new System.Action(async () =>
             {
                 await Task.Delay(1000);

@@ -46,10 +46,10 @@ namespace	Net.Cysavo.SpaManager.Mobile.Shared.Caching
       var type = typeof(T);
       if (!CacheDictionary.ContainsKey(type))
       {
-        var list = new Dictionary<int, BaseItem>();
+        var cache = new Dictionary<int, BaseItem>();
         // No caching done yet, initialize memory cache.
-        CacheDictionary.Add(type, list);
-        return list;
+        CacheDictionary.Add(type, cache);
+        return cache;
       }
 
       return CacheDictionary[type];

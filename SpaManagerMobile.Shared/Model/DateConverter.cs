@@ -45,11 +45,11 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model
       return string.Format(CultureInfo.InvariantCulture, "{0:yyyyMMdd HH:mm:ss}", dateTime);
     }
 
-    public static DateTime? DateTimeFromString(string timeString)
+    public static DateTime? DateTimeFromString(string dateTimeString)
     {
-      if( string.IsNullOrEmpty( timeString ) )
+      if( string.IsNullOrEmpty( dateTimeString ) )
         return null;
-      var date = DateTime.ParseExact(timeString, "yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture);
+      var date = DateTime.ParseExact(dateTimeString, "yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture);
       return date;
     }
 

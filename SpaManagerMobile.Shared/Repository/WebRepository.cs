@@ -279,8 +279,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Repository
             var image = cachedImages.FirstOrDefault(x => x.Id == imageId);
             if (image == null)
             {
-                var images = await GetObject<CustomerImage>($"CustomerImages/{imageId}");
-                image = images;
+                image = await GetObject<CustomerImage>($"CustomerImages/{imageId}");
                 CacheProvider.Update(image);
             }
 

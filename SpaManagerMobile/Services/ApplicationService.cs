@@ -66,8 +66,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Services
         /// <param name="page">Page.</param>
         public static void OpenPage(Page page)
         {
-            var main = Application.Current.MainPage;
-            var root = main as NavigationPage;
+            var root = Application.Current.MainPage as NavigationPage;
             if (root != null)
             {
                 root.Popped -= OnPagePopped;
@@ -82,8 +81,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Services
             var navigationPage = page as NavigationPage;
             if (navigationPage != null)
             {
-                var newRoot = navigationPage;
-                newRoot.Popped += OnPagePopped;
+                navigationPage.Popped += OnPagePopped;
             }
             Application.Current.MainPage = page;
             MessagingCenter.Send(Application.Current, "MainPageChanged");
@@ -345,8 +343,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Services
         public static void OpenHomeScreen()
         {
             var screen = Instance.Value.GetHomeScreen();
-            var createdPage = new NavigationPage(screen);
-            OpenPage(createdPage);
+            OpenPage(new NavigationPage(screen));
         }
 		
         private static void OnPagePopped(object sender, NavigationEventArgs e)
@@ -356,10 +353,10 @@ namespace Net.Cysavo.SpaManager.Mobile.App.Services
             {
                 return;
             }
-            var page2 = page.CurrentPage as SpaPage;
-            if (page2?.OnRefresh != null && page2.OnRefresh.CanExecute(null))
+            var currentPage = page.CurrentPage as SpaPage;
+            if (currentPage?.OnRefresh != null && currentPage.OnRefresh.CanExecute(null))
             {
-                page2.OnRefresh.Execute(null);
+                currentPage.OnRefresh.Execute(null);
             }
         }
         

@@ -38,7 +38,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
             ToggleHomeScreenCommand = new Command<string>(type =>
             {
                 IsRunning = true;
-                ApplicationService.ToggleHomeScreen("schedule", Date);
+                ApplicationService.ToggleHomeScreen(ApplicationService.HomeScreenTypeSchedule, Date);
                 IsRunning = false;
             });
             OpenViewOptionsCommand = new Command(async () => await OpenViewOptions());

@@ -21,8 +21,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                 var assembly = GetType().GetTypeInfo().Assembly;
                 var assemblyName = new AssemblyName(assembly.FullName);
                 var version = assemblyName.Version;
-                var versionMessage = $"Version {version.Major}.{version.Minor} (Build {version.Build})";
-                return versionMessage;
+                return $"Version {version.Major}.{version.Minor} (Build {version.Build})";
             }
         }
 

@@ -338,15 +338,15 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
 
             Appointment.CancellationReason = reasons.First(x => x.Name == selectedReason);
             IMobileRepository repository = ApplicationService.Repository;
-            ServiceResult<Appointment> success = await repository.SaveAppointment(Appointment.ReturnDataItem());
-            if (success == null)
+            ServiceResult<Appointment> result = await repository.SaveAppointment(Appointment.ReturnDataItem());
+            if (result == null)
             {
                 return;
             }
 
-            if (success.Success == false)
+            if (result.Success == false)
             {
-                await ApplicationService.Alert(Messages.ErrorTitle, success.Message);
+                await ApplicationService.Alert(Messages.ErrorTitle, result.Message);
                 return;
             }
 
@@ -426,26 +426,26 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                 }
 
                 IMobileRepository repository = ApplicationService.Repository;
-                ServiceResult<Appointment> success = await repository.SaveAppointment(Appointment.ReturnDataItem());
-                if (success == null)
+                ServiceResult<Appointment> result = await repository.SaveAppointment(Appointment.ReturnDataItem());
+                if (result == null)
                 {
                     return;
                 }
 
-                if (success.Success == false)
+                if (result.Success == false)
                 {
-                    switch (success.ExceptionType)
+                    switch (result.ExceptionType)
                     {
                         case "RotaConflictException":
                         case "RotaUndefinedException":
                         case "EmployeeConflictException":
                         case "CabinConflictException":
-                            string message = ApplicationService.GetMessage(success.ExceptionType);
-                            message = message.Replace("{name}", success.Message);
+                            string message = ApplicationService.GetMessage(result.ExceptionType);
+                            message = message.Replace("{name}", result.Message);
                             if (await ApplicationService.Confirm(Labels.SaveAppointment,
                                 message, Labels.Ignore))
                             {
-                                Appointment.Ignore(success.ExceptionType);
+                                Appointment.Ignore(result.ExceptionType);
                                 await Save(true);
                             }
                             return;
@@ -454,7 +454,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
                             return;
                         default:
                             {
-                                await ApplicationService.Alert(Labels.SaveAppointment, success.Message);
+                                await ApplicationService.Alert(Labels.SaveAppointment, result.Message);
                                 return;
                             }
                     }

@@ -71,8 +71,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel
         {
             get
             {
-                string result = (string.IsNullOrEmpty(Photo?.Description) ? "Foto" : Photo.Description);
-                return result;
+                return string.IsNullOrEmpty(Photo?.Description) ? "Foto" : Photo.Description;
             }
         }
 

@@ -34,8 +34,7 @@ namespace Net.Cysavo.SpaManager.Mobile.App.ViewModel.Data
 
                 string desc = Quantity > 1 ? $"{Quantity} x {Product.Name}" : Product.Name;
 
-                var dosesize = Product.Contents;
-                if(dosesize > 0)
+                if(Product.Contents > 0)
                 {
                     var dosage = $"{Product.Contents}{Product.ContentUnitName}";
                     if(Product.ContentFactor > 0)

@@ -73,8 +73,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule
           date = date.AddDays( 1 );
           return date.AddMinutes( -1 );
         }
-        var end = EndTime.Value;
-        result = result.Add( end.TimeOfDay );
+        result = result.Add( EndTime.Value.TimeOfDay );
         if( WrapUpTime.HasValue )
           result = result.AddMinutes( WrapUpTime.Value );
         return result;

@@ -15,8 +15,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule
     {
       get
       {
-        var result = Date;
-        return result.Add( StartTime.TimeOfDay );
+        return Date.Add( StartTime.TimeOfDay );
       }
     }
 
@@ -24,8 +23,7 @@ namespace Net.Cysavo.SpaManager.Mobile.Shared.Model.Data.Schedule
     {
       get
       {
-        var result = Date;
-        return result.Add( EndTime.TimeOfDay );
+        return Date.Add( EndTime.TimeOfDay );
       }
     }
 
